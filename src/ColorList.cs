@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[CreateAssetMenu]
+public class ColorList : PeriodicScriptableObject
+{
+	[Tooltip("The colors")]
+	public Color[] Colors;
+}
