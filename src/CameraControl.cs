@@ -183,7 +183,7 @@ public class CameraControl : PeriodicBehavior, IDragHandler, IPointerDownHandler
     /// The duration is in unscaled seconds. The pan starts from the current position and leaves z
     /// unchanged.
     /// </summary>
-    public void FocusOn(Vector3 position, float time) {
+    public void FocusOn(Vector3 position, float time = 0.5f) {
         m_cameraPanProgress = 0f;
         m_cameraPanStart = transform.position;
         m_cameraPanTarget = position;

@@ -21,6 +21,13 @@ public struct EfficiencyLevel : IEquatable<EfficiencyLevel>
 		Level = level;
 	}
 
+	public static EfficiencyLevel Zero => new EfficiencyLevel(0);
+
+	/// <summary>
+	/// The lowest level surface tiles get.
+	/// </summary>
+	public static EfficiencyLevel Spotty => new EfficiencyLevel(1);
+
 	public override string ToString()
 	{
 		return "Efficiency " + Level;
@@ -56,5 +63,10 @@ public struct EfficiencyLevel : IEquatable<EfficiencyLevel>
 	public static explicit operator EfficiencyLevel(int e)
 	{
 		return new EfficiencyLevel(e);
+	}
+
+	public static EfficiencyLevel operator ++(EfficiencyLevel e)
+	{
+		return new EfficiencyLevel(e.Level + 1);
 	}
 }

@@ -55,6 +55,13 @@ public class Factory : PeriodicBehavior, IDisplayName, IIcon, IDraggable, IHasCo
         if( !m_hasGenerated )
         {
             m_hasGenerated = true;
+            // A new factory takes a free tile, leaving (0, 0) first so it does not block that tile
+            // itself.
+            if( m_planetSurface )
+            {
+                Position = new Vector2Int( -1, -1 );
+                Position = m_planetSurface.GetPositionForNewFactory();
+            }
         }
 
         Planet parentPlanet = GetComponentInParent<Planet>();
@@ -214,7 +221,7 @@ public class Factory : PeriodicBehavior, IDisplayName, IIcon, IDraggable, IHasCo
         }
     }
 
-    public Vector2Int Position { get; private set; }
+    public Vector2Int Position { get; internal set; }
 
     public Planet Planet
     {
@@ -230,8 +237,7 @@ public class Factory : PeriodicBehavior, IDisplayName, IIcon, IDraggable, IHasCo
                 }
 
                 m_planet = value;
-                // Taken from this object and not the planet, and refreshed on every planet change.
-                m_planetSurface = GameObjectUtility.GetComponent<PlanetSurface>( gameObject );
+                m_planetSurface = GameObjectUtility.GetComponent<PlanetSurface>( m_planet ? m_planet.gameObject : null );
 
                 if( m_planet )
                 {

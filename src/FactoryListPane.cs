@@ -1,4 +1,3 @@
-using TeldeVia.AlertSystem;
 using UnityEngine;
 using UnityEngine.UI;
 

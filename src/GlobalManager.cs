@@ -52,7 +52,7 @@ public class GlobalManager : PeriodicBehavior
         m_allProduceables = new List<Produceable>();
         // Producible items are all recipes plus raw resources only.
         m_allProduceables.AddRange(this.GlobalData.AllRecipes);
-        foreach (var resource in this.GlobalData.AllResources)
+        foreach (ResourceData resource in this.GlobalData.AllResources)
         {
             if (resource.IsRaw)
             {
@@ -62,14 +62,14 @@ public class GlobalManager : PeriodicBehavior
 
         // Cache allowed demands
         m_allDemands = new List<ResourceData>();
-        foreach (var resource in this.GlobalData.AllResources)
+        foreach (ResourceData resource in this.GlobalData.AllResources)
         {
             bool ignore = false;
             // With DoNotDemandIngredients set, any resource used as an ingredient in some recipe
             // is left out of allowed demands.
             if (this.GlobalData.DoNotDemandIngredients)
             {
-                foreach (var recipe in this.GlobalData.AllRecipes)
+                foreach (RecipeData recipe in this.GlobalData.AllRecipes)
                 {
                     if (recipe.Ingredients.Contains(resource))
                     {
@@ -297,7 +297,7 @@ public class GlobalManager : PeriodicBehavior
 
     public IEnumerable<RecipeData> FindRecipesWithOutput(ResourceData resource)
     {
-        foreach (var recipe in this.GlobalData.AllRecipes)
+        foreach (RecipeData recipe in this.GlobalData.AllRecipes)
         {
             if (recipe.HasProduct(resource))
                 yield return recipe;

@@ -235,7 +235,7 @@ public class Inventory : PeriodicBehavior, IEnumerable<ItemStack>, ISaveLoadable
     /// <summary>
     /// Remove an item from this inventory. Returns the remaining quantity that could not be removed.
     /// </summary>
-    public int Remove( ResourceData item, int quantity )
+    public int Remove( ResourceData item, int quantity = 1 )
     {
         if( item == null )
         {

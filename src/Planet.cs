@@ -1,11 +1,9 @@
 using System;
-using Wichtel.Extensions;
 using System.ComponentModel;
 using System.Linq;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
-using TeldeVia.SaveLoad;
 
 /// <summary>
 /// A planet that demands resources, hosts factories as child objects and levels up by adding a new

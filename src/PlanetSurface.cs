@@ -43,8 +43,7 @@ public class PlanetSurface : PeriodicBehavior, ISaveLoadable
     private static List<Factory> s_factoryBuffer = new List<Factory>();
 
     /// <summary>
-    /// Indexed [x][y]; stays null until Generate runs, so Width and the other grid calls fail
-    /// before that.
+    /// Indexed [x][y]; made by Generate in Awake.
     /// </summary>
     private PlanetTile[][] m_tiles;
 
@@ -60,13 +59,46 @@ public class PlanetSurface : PeriodicBehavior, ISaveLoadable
     public int Height { get { return m_tiles.Length > 0 ? m_tiles[0].Length : 0; } }
     #region Save/Load
 
+    /// <summary>
+    /// Format: width, height, each tile's efficiency level column by column, then the factory
+    /// count and each factory's reference and tile.
+    /// </summary>
     public void Save(SaveWriter writer)
     {
-
+        writer.Write(Width);
+        writer.Write(Height);
+        foreach (PlanetTile[] column in m_tiles)
+            foreach (PlanetTile tile in column)
+                writer.Write(tile.Efficiency.Level);
+        s_factoryBuffer.Clear();
+        GetComponentsInChildren<Factory>(s_factoryBuffer);
+        writer.Write(s_factoryBuffer.Count);
+        foreach (Factory factory in s_factoryBuffer)
+        {
+            writer.WriteReference(factory);
+            writer.Write(factory.Position.x);
+            writer.Write(factory.Position.y);
+        }
     }
 
     public void Load(SaveReader reader)
     {
+        m_tiles = new PlanetTile[reader.ReadInt32()][];
+        int height = reader.ReadInt32();
+        for (int x = 0; x < m_tiles.Length; ++x)
+        {
+            m_tiles[x] = new PlanetTile[height];
+            for (int y = 0; y < height; ++y)
+                m_tiles[x][y] = new PlanetTile(this, new Vector2Int(x, y), new EfficiencyLevel(reader.ReadInt32()));
+        }
+        int factoryCount = reader.ReadInt32();
+        for (int i = 0; i < factoryCount; i++)
+        {
+            Factory factory = reader.ReadReference<Factory>();
+            Vector2Int position = new Vector2Int(reader.ReadInt32(), reader.ReadInt32());
+            if (factory)
+                factory.Position = position;
+        }
     }
 
     public void PostLoad()
@@ -79,6 +111,8 @@ public class PlanetSurface : PeriodicBehavior, ISaveLoadable
     {
         base.Awake();
         m_planet = GetComponent<Planet>();
+        // A loaded surface replaces this grid in Load.
+        Generate();
     }
 
     public bool IsInRange(Vector2Int position)

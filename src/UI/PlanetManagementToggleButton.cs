@@ -1,4 +1,3 @@
-using Principal_and_Main;
 using UnityEngine;
 
 namespace UI

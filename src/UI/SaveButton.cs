@@ -1,6 +1,4 @@
-using Principal_and_Main;
 using UnityEngine;
-using Util;
 
 namespace UI
 {

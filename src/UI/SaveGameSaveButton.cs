@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using UnityEngine.UI;
-using Util;
 
 namespace UI
 {

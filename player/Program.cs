@@ -1,0 +1,81 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+	/// <summary>
+	/// Boots the game as the Unity player would: assets (built once per process), scenes, first scene.
+	/// </summary>
+	public static class Boot
+	{
+		public const float Frame = 1f / 30;
+
+		public static void Start()
+		{
+			Assets.Build();
+			Host.SetLayerName(Assets.BlockingLayer, "Blocking");
+			Scenes.Register();
+			Host.Start(Scenes.Boot);
+		}
+
+		/// <summary>Steps whole frames of game time; stops early when the game asked to quit.</summary>
+		public static void Run(float seconds)
+		{
+			for (int i = Mathf.RoundToInt(seconds / Frame); i > 0 && !Host.QuitRequested; i--)
+			{
+				Host.Step(Frame);
+			}
+		}
+	}
+
+	public static class Program
+	{
+		public static void Main()
+		{
+			Boot.Start();
+			string line;
+			while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
+			{
+				line = line.Trim();
+				int space = line.IndexOf(' ');
+				string command = space < 0 ? line : line.Substring(0, space);
+				string argument = space < 0 ? "" : line.Substring(space + 1).Trim();
+				switch (command)
+				{
+					case "":
+						break;
+					case "wait":
+						Boot.Run(float.Parse(argument, CultureInfo.InvariantCulture));
+						break;
+					case "key":
+						Host.PressKey(Enum.Parse<KeyCode>(argument, true));
+						Boot.Run(Boot.Frame);
+						break;
+					case "click":
+						GameObject target = GameObject.Find(argument);
+						if (target == null)
+						{
+							Console.WriteLine("No active object named '" + argument + "'.");
+							break;
+						}
+						Host.Click(target);
+						Boot.Run(Boot.Frame);
+						break;
+					case "screen":
+						foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
+						{
+							if (text.enabled && !string.IsNullOrEmpty(text.text)) Console.WriteLine(text.text);
+						}
+						break;
+					case "quit":
+						return;
+					default:
+						Console.WriteLine("Commands: wait SECONDS, key KEYCODE, click NAME, screen, quit.");
+						break;
+				}
+			}
+		}
+	}
+}

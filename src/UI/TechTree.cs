@@ -1,0 +1,9 @@
+namespace UI
+{
+    /// <summary>
+    /// The research window.
+    /// </summary>
+    public class TechTree : Window<TechTree>
+    {
+    }
+}
