@@ -1,4 +1,3 @@
-using TeldeVia.SaveLoad;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

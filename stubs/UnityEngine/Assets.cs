@@ -9,7 +9,6 @@ namespace UnityEngine
         public TextAsset() { }
         public TextAsset(string text) { m_Text = text; }
         public string text => m_Text;
-        public override string ToString() => m_Text;
     }
 
     public class CanvasGroup : Behaviour

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.AudioSource, AudioClip and UnityEngine.Audio.AudioMixer: silent, but clips take their length in unscaled time.
+// Stand-in for Unity's UnityEngine.AudioSource, AudioClip and UnityEngine.Audio.AudioMixer: silent, but a played clip takes its length in unscaled time.
 using System;
 using System.Collections.Generic;
 
@@ -16,29 +16,22 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         [SerializeField] AudioClip m_Clip;
-        public float volume = 1f;
-        public bool loop;
         [NonSerialized] bool m_Playing;
-        [NonSerialized] float m_Start, m_OneShotEnd;
+        [NonSerialized] float m_Start;
 
         public AudioClip clip { get => m_Clip; set { m_Clip = value; m_Playing = false; } }
 
-        // Playback position of `clip`; at the end of a clip that does not loop it stops and reads 0.
+        // Playback position of `clip`; once the clip has run its length it stops and reads 0.
         public float time
         {
             get
             {
-                if (!m_Playing) return 0f;
-                float t = Time.unscaledTime - m_Start, len = m_Clip ? m_Clip.length : 0f;
-                if (t < len) return t;
-                if (loop && len > 0f) return t % len;
+                float t = Time.unscaledTime - m_Start;
+                if (m_Playing && m_Clip && t < m_Clip.length) return t;
                 m_Playing = false;
                 return 0f;
             }
-            set => m_Start = Time.unscaledTime - value;
         }
-
-        public bool isPlaying => time > 0f || m_Playing || Time.unscaledTime < m_OneShotEnd;
 
         public void Play()
         {
@@ -46,12 +39,7 @@ namespace UnityEngine
             m_Start = Time.unscaledTime;
         }
 
-        public void Stop() => m_Playing = false;
-
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-        {
-            if (clip) m_OneShotEnd = Math.Max(m_OneShotEnd, Time.unscaledTime + clip.length);
-        }
+        public void PlayOneShot(AudioClip clip) { } // silent; does not touch `clip` or `time`
     }
 }
 

@@ -115,7 +115,7 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            if (!gameObject.activeInHierarchy || !gameObject.InWorld)
+            if (!Host.Live(gameObject))
             {
                 Debug.LogError($"Coroutine couldn't be started because the game object '{name}' is inactive!", this);
                 return null;

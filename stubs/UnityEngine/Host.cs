@@ -69,7 +69,7 @@ namespace UnityEngine
         {
             foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
             {
-                if (!a.GetReferencedAssemblies().Any(n => n.Name == "UnityEngine")) continue;
+                if (a.IsDynamic || !a.GetReferencedAssemblies().Any(n => n.Name == "UnityEngine")) continue;
                 foreach (var t in a.GetTypes())
                     foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if (!t.ContainsGenericParameters && m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute))) m.Invoke(null, null);
@@ -151,22 +151,24 @@ namespace UnityEngine
 
         public static void Click(GameObject go)
         {
+            if (!go.activeInHierarchy) return;
             var data = new PointerEventData { position = Input.mousePosition, pointerCurrentRaycast = new RaycastResult { worldPosition = go.transform.position } };
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
         }
 
         public static bool SendPointerEvent<T>(GameObject go, PointerEventData data) where T : IEventSystemHandler =>
-            ExecuteEvents.ExecuteHierarchy<T>(go, data, (h, d) => typeof(T).GetMethods()[0].Invoke(h, new object[] { d })) != null;
+            go.activeInHierarchy && ExecuteEvents.ExecuteHierarchy<T>(go, data, (h, d) => typeof(T).GetMethods()[0].Invoke(h, new object[] { d })) != null;
 
         public static void Reset()
         {
             foreach (var go in s_objects.ToArray())
                 foreach (var c in go.m_comps.ToArray()) if (c.m_onEnabled) Send(c, Msg.OnApplicationQuit);
             foreach (var go in s_objects.ToArray()) if (go.transform.m_parent is null && go.InWorld) DestroyNow(go);
-            foreach (var so in s_assets.ToArray()) DestroyNow(so);
             foreach (var co in s_coroutines.ToArray()) Stop(co);
-            foreach (var go in s_objects) { go.m_destroyed = true; foreach (var c in go.m_comps) c.m_destroyed = true; }
-            s_objects.Clear(); s_scenes.Clear(); s_builders.Clear(); s_assets.Clear();
+            // Prefabs and assets stay; leftovers of scenes go.
+            foreach (var go in s_objects) if (go.Scn != null) { go.m_destroyed = true; foreach (var c in go.m_comps) c.m_destroyed = true; }
+            s_objects.RemoveAll(g => g.m_destroyed);
+            s_scenes.Clear(); s_builders.Clear();
             s_destroyQ.Clear(); s_startQ.Clear(); s_sceneQ.Clear();
             s_active = null;
             s_ddol = new SceneRec { name = "DontDestroyOnLoad" };
@@ -199,8 +201,9 @@ namespace UnityEngine
             var scene = new SceneRec { name = name };
             s_scenes.Add(scene);
             if (mode == LoadSceneMode.Single || s_active == null) s_active = scene;
+            int first = s_objects.Count;
             Build(scene, s_builders[name]);
-            foreach (var go in s_objects.ToArray()) if (go.Scn == scene) Refresh(go, false);
+            foreach (var go in s_objects.Skip(first).ToArray()) Refresh(go, false);
         }
 
         internal static void Unload(SceneRec s)

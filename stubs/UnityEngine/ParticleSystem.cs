@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.ParticleSystem (with MainModule and MinMaxGradient) and ParticleSystemStopBehavior: play state and start colour only.
+// Stand-in for Unity's UnityEngine.ParticleSystem (with MainModule and MinMaxGradient) and ParticleSystemStopBehavior: play state and start colour, nothing is simulated.
 using System;
 
 namespace UnityEngine

@@ -60,50 +60,34 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Vector2 point;
-        public float distance, fraction;
+        public float distance;
         public Collider2D collider;
-        public Transform transform => collider ? collider.transform : null;
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     public static class Physics2D
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
-
         // Enabled colliders of active objects on a layer in the mask, nearest first; a ray starting inside a collider hits it at its origin.
-        public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results,
-            float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance, int layerMask)
         {
-            Vector2 dir = direction.normalized;
+            Vector2 dir = direction;
+            dir.Normalize();
             var hits = new List<RaycastHit2D>();
             foreach (var c in Object.FindObjectsOfType<Collider2D>())
-            {
-                if (!c.enabled || !c.gameObject.activeInHierarchy || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                if (c.Cast(origin, dir, out float d) && d <= distance)
-                    hits.Add(new RaycastHit2D { point = origin + dir * d, distance = d, fraction = float.IsInfinity(distance) ? 0f : d / distance, collider = c });
-            }
-            int n = 0;
-            foreach (var h in hits.OrderBy(x => x.distance))
-            {
-                if (n == results.Length) break;
-                results[n++] = h;
-            }
-            return n;
+                if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && c.Cast(origin, dir, out float d) && d <= distance)
+                    hits.Add(new RaycastHit2D { point = origin + dir * d, distance = d, collider = c });
+            var nearest = hits.OrderBy(h => h.distance).Take(results.Length).ToArray();
+            nearest.CopyTo(results, 0);
+            return nearest.Length;
         }
     }
 
     public struct LayerMask
     {
-        public int value;
-        public static implicit operator int(LayerMask m) => m.value;
-        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-
         public static int NameToLayer(string name)
         {
             foreach (var e in Host.LayerNames) if (e.Value == name) return e.Key;
             return -1;
         }
-        public static string LayerToName(int layer) => Host.LayerNames.TryGetValue(layer, out var n) ? n : "";
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

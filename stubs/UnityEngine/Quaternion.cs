@@ -36,7 +36,6 @@ namespace UnityEngine
                 else { ay = Math.Atan2(-m20, m00); az = 0; }
                 return new Vector3(Wrap(ax), Wrap(ay), Wrap(az));
             }
-            set => this = Euler(value);
         }
 
         static float Wrap(double rad) { float d = Mathf.Repeat((float)(rad * Mathf.Rad2Deg), 360f); return d >= 360f ? 0f : d; }
@@ -70,7 +69,5 @@ namespace UnityEngine
             var t = 2f * Vector3.Cross(u, v);
             return v + q.w * t + Vector3.Cross(u, t);
         }
-
-        public override string ToString() => $"({x:F5}, {y:F5}, {z:F5}, {w:F5})";
     }
 }

@@ -1,11 +1,10 @@
-// Stand-in for Unity's UnityEngine.Random: a seedable generator (float Range includes both ends, int Range excludes max).
+// Stand-in for Unity's UnityEngine.Random (float Range includes both ends, int Range excludes max).
 namespace UnityEngine
 {
     public static class Random
     {
-        static System.Random s_rng = new System.Random();
+        static readonly System.Random s_rng = new System.Random();
 
-        public static void InitState(int seed) => s_rng = new System.Random(seed);
         public static float value => s_rng.Next(0x1000001) / (float)0x1000000; // [0, 1], both ends included
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * value;
         public static int Range(int minInclusive, int maxExclusive) =>

@@ -3,11 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public class Renderer : Component
-    {
-        [SerializeField] bool m_Enabled = true;
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-    }
+    public class Renderer : Component { }
 
     public class SpriteRenderer : Renderer
     {
@@ -15,17 +11,13 @@ namespace UnityEngine
         public Color color = Color.white;
     }
 
-    public class SpriteMask : Renderer
-    {
-        public Sprite sprite;
-    }
+    public class SpriteMask : Renderer { }
 
     public class LineRenderer : Renderer
     {
         [SerializeField] Vector3[] m_Positions = new Vector3[0];
-        public float startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
+        public float startWidth = 1f, endWidth = 1f;
         public Color startColor = Color.white, endColor = Color.white;
-        public bool loop, useWorldSpace = true;
 
         public int positionCount
         {
@@ -33,7 +25,5 @@ namespace UnityEngine
             set => Array.Resize(ref m_Positions, Math.Max(0, value));
         }
         public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
-        public Vector3 GetPosition(int index) => m_Positions[index];
-        public void SetPositions(Vector3[] positions) { positionCount = positions.Length; positions.CopyTo(m_Positions, 0); }
     }
 }
