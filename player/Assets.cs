@@ -137,16 +137,18 @@ namespace Player
 		{
 			GlobalData g = So<GlobalData>("GlobalData");
 
-			// Goods: three level-1 goods (one made from ore), two level-2 goods.
+			// Goods of levels 1 to 3; at each level one is made from others.
 			ResourceData ore = Res("Ore", true, 1, 10, 0, new Color(0.6f, 0.4f, 0.3f));
 			ResourceData water = Res("Water", true, 1, 8, 0, new Color(0.3f, 0.5f, 1f));
 			ResourceData metal = Res("Metal", false, 1, 30, 0, new Color(0.7f, 0.7f, 0.8f));
 			ResourceData crystal = Res("Crystal", true, 2, 20, 1, new Color(0.8f, 0.3f, 0.9f));
+			ResourceData silicon = Res("Silicon", true, 2, 25, 1, new Color(0.5f, 0.5f, 0.6f));
 			ResourceData fuel = Res("Fuel", false, 2, 60, 1, new Color(1f, 0.6f, 0.1f));
-			RecipeData smelting = Recipe("Smelting", metal, (ore, 2));
-			RecipeData refining = Recipe("Refining", fuel, (water, 1), (crystal, 1));
-			g.AllResources = List<ResourceDataList, ResourceData>("AllResources", ore, water, metal, crystal, fuel);
-			g.AllRecipes = List<ProduceableList, Produceable>("AllRecipes", smelting, refining);
+			ResourceData helium = Res("Helium", true, 3, 40, 2, new Color(0.9f, 0.9f, 0.5f));
+			ResourceData alloy = Res("Alloy", false, 3, 150, 2, new Color(0.4f, 0.8f, 0.8f));
+			g.AllResources = List<ResourceDataList, ResourceData>("AllResources", ore, water, metal, crystal, silicon, fuel, helium, alloy);
+			g.AllRecipes = List<ProduceableList, Produceable>("AllRecipes",
+				Recipe("Smelting", metal, (ore, 2)), Recipe("Refining", fuel, (water, 1), (crystal, 1)), Recipe("Alloying", alloy, (metal, 2), (fuel, 1)));
 
 			// Technologies, each with one kind of bonus.
 			TechnologyData charts = Tech("Star Charts", 5, 0);
@@ -201,8 +203,8 @@ namespace Player
 			g.BaseFleetCap = 5;
 			g.NewGameMoney = 1000;
 			// Indexed by the level a planet upgrades to.
-			g.PlanetUpgradeCost = new[] { 0, 0, 300, 800, 2000, 5000 };
-			// Index = planet level minus product level; tiles draw from index 1 (Spotty) up.
+			g.PlanetUpgradeCost = new[] { 0, 0, 300, 800 };
+			// Index = planet level minus product level (up to 5 - 1); tiles draw from index 1 (Spotty) up.
 			g.FactoryEfficiencies = new[]
 			{
 				Efficiency(Color.gray, 1f, 0),

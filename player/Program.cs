@@ -35,6 +35,13 @@ namespace Player
 		public static void Main()
 		{
 			Boot.Start();
+			Loop();
+			// Shutting down, as the player does: OnApplicationQuit (settings are saved), then teardown.
+			Host.Reset();
+		}
+
+		static void Loop()
+		{
 			string line;
 			while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
 			{
@@ -46,11 +53,11 @@ namespace Player
 				{
 					case "":
 						break;
-					case "wait":
-						Boot.Run(float.Parse(argument, CultureInfo.InvariantCulture));
+					case "wait" when float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds):
+						Boot.Run(seconds);
 						break;
-					case "key":
-						Host.PressKey(Enum.Parse<KeyCode>(argument, true));
+					case "key" when Enum.TryParse(argument, true, out KeyCode key):
+						Host.PressKey(key);
 						Boot.Run(Boot.Frame);
 						break;
 					case "click":

@@ -190,9 +190,8 @@ public class InGameManager : SingletonBehavior<InGameManager>, ISaveLoadable
     }
 
     /// <summary>
-    /// Base weight 1, plus 1 per producer missing below SoftMinProduction and
-    /// ConsumerLackingProductionWeight per consuming factory beyond the producers; nothing is added
-    /// once SoftMaxProduction producers exist. A recipe weighs the average of its outputs.
+    /// Base weight 1, plus 1 per producer missing below SoftMinProduction; nothing is added once
+    /// SoftMaxProduction producers exist. A recipe weighs the average of its outputs.
     /// </summary>
     public float GetProduceWeight(Produceable item)
     {
@@ -204,20 +203,23 @@ public class InGameManager : SingletonBehavior<InGameManager>, ISaveLoadable
         int producers = GetCount(m_producers, resource);
         if (resource.SoftMaxProduction > 0 && producers >= resource.SoftMaxProduction)
             return 1f;
-        return 1f + Mathf.Max(0, resource.SoftMinProduction - producers)
-            + Mathf.Max(0, GetCount(m_consumers, resource) - producers) * GlobalManager.Instance.GlobalData.ConsumerLackingProductionWeight;
+        return 1f + Mathf.Max(0, resource.SoftMinProduction - producers);
     }
 
     /// <summary>
-    /// Base weight 1, plus ProductionLackingDemandWeight per producing factory beyond the planets
-    /// demanding the item; nothing is added once SoftMaxDemand demanders exist.
+    /// Base weight 1, plus ProductionLackingDemandWeight per producing factory while nothing demands
+    /// the item, and ConsumerLackingProductionWeight per consuming factory beyond the producers;
+    /// nothing is added once SoftMaxDemand demanders exist.
     /// </summary>
     public float GetDemandWeight(ResourceData item)
     {
         int demanders = GetCount(m_demanders, item);
         if (item.SoftMaxDemand > 0 && demanders >= item.SoftMaxDemand)
             return 1f;
-        return 1f + Mathf.Max(0, GetCount(m_producers, item) - demanders) * GlobalManager.Instance.GlobalData.ProductionLackingDemandWeight;
+        GlobalData data = GlobalManager.Instance.GlobalData;
+        int producers = GetCount(m_producers, item);
+        return 1f + (demanders == 0 ? producers * data.ProductionLackingDemandWeight : 0)
+            + Mathf.Max(0, GetCount(m_consumers, item) - producers) * data.ConsumerLackingProductionWeight;
     }
 
     public IEnumerable<Produceable> GetAllProduction()
