@@ -348,6 +348,7 @@ namespace Player
 			planet.AddComponent<PlanetSurface>();
 			g.PlanetPrefab = planet.AddComponent<Planet>();
 			g.PlanetPrefab.Demands = new List<ResourceData>();
+			planet.AddComponent<Animator>(); // a hint shows through its "Hinted" flag
 			Host.SetField(planet.AddComponent<Hintable>(), "m_key", "Planet");
 
 			GameObject orbit = Go("Orbit");

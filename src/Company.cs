@@ -364,7 +364,7 @@ public class Company : PeriodicBehavior, IDisplayName, ISaveLoadable {
         } else {
             m_itemsDeliveredByType[item] = quantity;
         }
-        m_itemsDelivered += quantity;
+        ItemsDelivered += quantity;
     }
 
     public void NotifyItemProduced(ResourceData item, int quantity) {

@@ -88,6 +88,22 @@ public class ConversationManager : SingletonBehavior<ConversationManager>, ISave
         activeConversation.StartConversation();
     }
 
+    protected override void Update()
+    {
+        base.Update();
+
+        // Auto-continue nodes move on by themselves once their last line shows and a link's
+        // conditions pass; backwards, as a conversation that ends is removed.
+        for( int i = m_activeConversations.Count - 1; i >= 0; i-- )
+        {
+            ConversationNodeLine line = m_activeConversations[i].CurrentLine;
+            if( line.IsValid && line.HasAutoContinue )
+            {
+                m_activeConversations[i].AdvanceLine();
+            }
+        }
+    }
+
     private void OnConversationEndedCallback( Conversation obj )
     {
         // Unsubscribes before removing, so the finished conversation keeps no reference back to

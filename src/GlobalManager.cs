@@ -131,6 +131,8 @@ public class GlobalManager : PeriodicBehavior
             PauseMenu.Instance.Hide();
         if (TechTree.Instance)
             TechTree.Instance.Hide();
+        // Hint keys are static; one game's hints do not carry into the next.
+        Hintable.ClearAllHints();
 
         // The Game scene is always reloaded from scratch and made active so newly spawned objects
         // land in it.

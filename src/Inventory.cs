@@ -147,10 +147,9 @@ public class Inventory : PeriodicBehavior, IEnumerable<ItemStack>, ISaveLoadable
 
         foreach( ItemStack stack in m_items )
         {
-            if( stack.Item == item )
+            // A full stack is passed over, so a new one starts as CanAdd assumed.
+            if( stack.Item == item && stack.Quantity < MaxStackHeight )
             {
-                // Adds to the first matching stack even past MaxStackHeight, so stacks can grow
-                // taller than the height that CanAdd assumed.
                 ++stack.Quantity;
                 NotifyAdded( item, 1 );
                 return;
@@ -176,17 +175,26 @@ public class Inventory : PeriodicBehavior, IEnumerable<ItemStack>, ISaveLoadable
             return;
         }
 
-        foreach( ItemStack stack in m_items )
+        // Tops up stacks with room, then starts new stacks no taller than MaxStackHeight; by index,
+        // as a listener may take items out.
+        for( int i = 0; i < m_items.Count && quantity > 0; i++ )
         {
-            if( stack.Item == item )
+            ItemStack stack = m_items[i];
+            if( stack.Item == item && stack.Quantity < MaxStackHeight )
             {
-                stack.Quantity += quantity;
-                NotifyAdded( item, quantity );
-                return;
+                int added = MaxStackHeight.IsInfinity ? quantity : Math.Min( quantity, (int)MaxStackHeight - stack.Quantity );
+                stack.Quantity += added;
+                quantity -= added;
+                NotifyAdded( item, added );
             }
         }
 
-        AddHelper( new ItemStack( item, quantity ) );
+        while( quantity > 0 )
+        {
+            int height = MaxStackHeight.IsInfinity ? quantity : Math.Min( quantity, (int)MaxStackHeight );
+            quantity -= height;
+            AddHelper( new ItemStack( item, height ) );
+        }
     }
 
     /// <summary>
