@@ -67,7 +67,7 @@ namespace UI
             }
 
             var step = Time.unscaledDeltaTime / m_fadeTime;
-            m_amount = m_target > m_amount ? Mathf.Min(m_amount + step, m_target) : Mathf.Max(m_amount - step, m_target);
+            m_amount = Mathf.MoveTowards(m_amount, m_target, step);
             Apply();
             if (m_amount == m_target)
             {

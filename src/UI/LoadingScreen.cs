@@ -32,7 +32,7 @@ namespace UI
         {
             base.Update();
             var step = Time.unscaledDeltaTime / m_transitionTime;
-            VisibleAmount = m_target > VisibleAmount ? Mathf.Min(VisibleAmount + step, m_target) : Mathf.Max(VisibleAmount - step, m_target);
+            VisibleAmount = Mathf.MoveTowards(VisibleAmount, m_target, step);
             m_content.alpha = VisibleAmount;
             m_content.gameObject.SetActive(VisibleAmount > 0);
         }
