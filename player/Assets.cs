@@ -176,6 +176,8 @@ namespace Player
 			Shuttle = Ship("Shuttle", 100, 2, 5, 0.5f, null);
 			Shuttle.CanUpgradeTo = new[] { Freighter };
 			SpaceshipDataList ships = List<SpaceshipDataList, SpaceshipData>("AllSpaceships", Shuttle, Freighter);
+			// A particle to a loading ship keeps its speed: twice the fastest ship's, so it catches up.
+			g.CargoParticleInitialSpeedLoad = 6;
 
 			BiomeData Biome(string name)
 			{

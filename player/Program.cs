@@ -17,6 +17,7 @@ namespace Player
 			Assets.Build();
 			Host.SetLayerName(Assets.BlockingLayer, "Blocking");
 			Scenes.Register();
+			Host.SetMousePosition(new Vector3(Screen.width / 2f, Screen.height / 2f));
 			Host.Start(Scenes.Boot);
 		}
 
@@ -57,8 +58,9 @@ namespace Player
 						Boot.Run(seconds);
 						break;
 					case "key" when Enum.TryParse(argument, true, out KeyCode key):
+						// Held for one frame, let go in the next, so that the same key typed again is a new press.
 						Host.PressKey(key);
-						Boot.Run(Boot.Frame);
+						Boot.Run(2 * Boot.Frame);
 						break;
 					case "click":
 						GameObject target = GameObject.Find(argument);

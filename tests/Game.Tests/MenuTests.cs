@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Steamworks;
 using UI;
 using UnityEngine;
@@ -113,6 +115,22 @@ namespace Game.Tests
 			Assert.False(tab.IsVisible || tab.gameObject.activeSelf);
 			World.Click(toggle);
 			Assert.True(tab.IsVisible && tab.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void Player_KeyTypedOnTwoLines_IsPressedTwice()
+		{
+			_ = World.Root; // the tests' cloud and data folders
+			Host.Reset();
+			TextWriter console = Console.Out;
+			StringWriter screen = new StringWriter();
+			Console.SetIn(new StringReader("wait 5\nclick New Game\nwait 5\nkey Escape\nscreen\nkey Escape\nscreen\nquit\n"));
+			Console.SetOut(screen);
+			try { Player.Program.Main(); }
+			finally { Console.SetOut(console); }
+			string[] lines = screen.ToString().Split('\n').Select(l => l.Trim()).ToArray();
+			Assert.Equal(1, lines.Count(l => l == "Paused"));
+			Assert.Equal(2, lines.Count(l => l == "0/5"));
 		}
 
 		[Fact]

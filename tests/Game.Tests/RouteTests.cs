@@ -18,11 +18,10 @@ namespace Game.Tests
 		static TechnologyData Tech(string name) => Player.Assets.Global.AllTechnology.Elements.First(t => t.name == name);
 		static Planet[] Stops(TradeRoute route) => route.Nodes.Select(n => n.Planet).ToArray();
 
-		// A new game with the first system's planets laid out in a known triangle, mouse mid-screen.
+		// A new game with the first system's planets laid out in a known triangle.
 		static void NewGame()
 		{
 			World.NewGame();
-			Host.SetMousePosition(new Vector3(960, 540));
 			(A, B, C) = (Planet.Instances[0], Planet.Instances[1], Planet.Instances[2]);
 			Vector3 o = A.Parent.transform.position;
 			A.transform.position = o + new Vector3(-4, 0);
@@ -235,8 +234,10 @@ namespace Game.Tests
 			int money = (int)Me.Money;
 			World.Run(0.7f);
 			Assert.Equal(1, ship.GetComponent<Inventory>().Count(crystal));
-			Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<CargoParticle>());
+			Assert.NotEmpty(InGameManager.Instance.CargoParticlePool.GetComponentsInChildren<CargoParticle>(true));
 			World.Run(20);
+			// Every particle, to the ship and from it, has arrived and gone back to the pool.
+			Assert.Empty(UnityEngine.Object.FindObjectsOfType<CargoParticle>());
 			Assert.Equal(0, A.Inventory.Count(crystal));
 			Assert.Equal(0, ship.GetComponent<Inventory>().Count(crystal));
 			Assert.Equal(3, Me.GetCountDelivered(crystal));
@@ -355,8 +356,10 @@ namespace Game.Tests
 		public void CameraControls()
 		{
 			NewGame();
-			TradeRoute route = Route(A, B);
 			Transform cam = CameraControl.Instance.transform;
+			// The game boots with the mouse mid-screen, away from the edges: the camera stays put.
+			Assert.Equal(Vector2.zero, (Vector2)cam.position);
+			TradeRoute route = Route(A, B);
 			Rect bounds = InGameManager.Instance.VisibleBounds;
 			Selectable.SelectedObject = route[0];
 			World.Key(KeyCode.L);
