@@ -93,6 +93,10 @@ public class InGameManager : SingletonBehavior<InGameManager>, ISaveLoadable
             system.RecalculateRadius();
         RecalculateVisibleBounds();
         LastSaveTime = GlobalManager.NotUpscaledTime;
+        // The scene's company was loaded in place: selecting it anew has the HUD read its loaded values.
+        Company loaded = PlayerCompany;
+        PlayerCompany = null;
+        PlayerCompany = loaded;
     }
 
     protected override void Awake()

@@ -189,6 +189,7 @@ namespace Game.Tests
 			ClearCloud();
 			Company company = InGameManager.Instance.PlayerCompany;
 			company.Pay(123);
+			company.AddTechResource(0, 9);
 			Guid id = InGameManager.Instance.PlaythroughId;
 			string saved = Snapshot();
 			SaveLoad.Save("slot.sav", SaveType.Manual);
@@ -203,6 +204,7 @@ namespace Game.Tests
 			Assert.NotSame(company, InGameManager.Instance.PlayerCompany);
 			Assert.Equal(id, InGameManager.Instance.PlaythroughId);
 			Assert.Equal(saved, Snapshot());
+			Assert.Equal("9", World.Find("Research").GetComponent<Text>().text);
 			Assert.False(LoadMenu.Instance.IsVisible);
 			Assert.Equal(0, World.Find("Fader").GetComponent<Image>().color.a);
 			World.AssertNoErrors();
