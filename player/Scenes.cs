@@ -202,6 +202,16 @@ namespace Player
 			Label("Income", hud).gameObject.AddComponent<CompanyIncomeRateDisplay>();
 			Label("Fleet", hud).gameObject.AddComponent<CompanyFleetSizeDisplay>();
 			Label("Research", hud).gameObject.AddComponent<CompanyTechResourceDisplay>();
+
+			// The conversation panel: the current line, Continue, and the player's reply.
+			Transform panel = Go("ConversationPanel").transform;
+			panel.gameObject.AddComponent<ActiveConversationSelector>();
+			Transform line = Go("Line", panel).transform;
+			line.gameObject.AddComponent<ConversationCurrentNodeLineSelector>();
+			Label("Text", line).gameObject.AddComponent<ConversationNodeLineTextDisplay>();
+			NewButton("Continue", panel, "Continue").gameObject.AddComponent<ConversationContinueButton>();
+			Button reply = NewButton("Reply", panel, "Reply");
+			Host.SetField(reply.gameObject.AddComponent<ConversationResponseButton>(), "m_target", reply.transform.GetChild(0).gameObject);
 		}
 	}
 }

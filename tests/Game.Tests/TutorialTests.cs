@@ -12,11 +12,10 @@ namespace Game.Tests
 		const string Welcome2 = "Select a planet and press R to start a trade route.";
 		const string Done = "Good. Buy a ship for the route and set what each stop exports.";
 
-		// The conversation panel a scene would hold for the manager's conversation: current line, last
-		// NPC line, current node, Continue, and the player's response option.
+		// The Game scene's conversation panel, with the last NPC line and the current node added under
+		// it as a scene could hold them.
 		class Panel
 		{
-			public SelectorBehavior<Conversation> Root;
 			public Text Line, NpcLine;
 			public ConversationCurrentNodeSelector Node;
 			public Button Continue, Response;
@@ -38,19 +37,15 @@ namespace Game.Tests
 
 		static Panel BuildPanel()
 		{
-			ConversationManager manager = ConversationManager.Instance;
-			Panel p = new Panel { Root = Add<SelectorBehavior<Conversation>>("ConversationPanel", null) };
-			p.Root.SelectedObject = manager.ActiveConversations.FirstOrDefault();
-			manager.OnConversationStarted += (m, c) => p.Root.SelectedObject = c;
-			manager.OnConversationEnded += (m, c) => p.Root.SelectedObject = m.ActiveConversations.FirstOrDefault();
-			p.Line = LineText(Add<ConversationCurrentNodeLineSelector>("Line", p.Root));
-			p.NpcLine = LineText(Add<ConversationLastNpcNodeLineSelector>("NpcLine", p.Root));
-			p.Node = Add<ConversationCurrentNodeSelector>("Node", p.Root);
-			p.Continue = Add<Button>("Continue", p.Root);
-			p.Continue.gameObject.AddComponent<ConversationContinueButton>();
-			p.Response = Add<Button>("Response", p.Root);
-			p.Response.onClick.AddListener(() => p.Root.SelectedObject.AdvanceLine(p.Root.SelectedObject.CurrentLine));
-			return p;
+			Transform root = World.Find("ConversationPanel").transform;
+			return new Panel
+			{
+				Line = World.Find("Line").GetComponentInChildren<Text>(),
+				NpcLine = LineText(Add<ConversationLastNpcNodeLineSelector>("NpcLine", root)),
+				Node = Add<ConversationCurrentNodeSelector>("Node", root),
+				Continue = World.Find("Continue").GetComponent<Button>(),
+				Response = World.Find("Reply").GetComponent<Button>(),
+			};
 		}
 
 		// The HUD's New System button, hinted under the "NewSystem" key.
@@ -95,6 +90,8 @@ namespace Game.Tests
 			Assert.Equal("Welcome aboard. Planets want goods that other planets make.", p.Line.text);
 			Assert.Equal(Player.Assets.Tutorial.RootNode, p.Node.SelectedObject);
 			Assert.All(Planet.Instances, planet => Assert.True(Hinted(planet)));
+			// The reply shows once the dispatcher's last line is read.
+			Assert.False(p.Response.interactable);
 			World.Click(p.Continue);
 			Assert.Equal(Welcome2, p.Line.text);
 			World.Click(p.Response);
@@ -262,7 +259,6 @@ namespace Game.Tests
 			So<ActionSetHinted>(a => { a.Key = "Planet"; a.State = false; }).Fire();
 			Assert.DoesNotContain(Planet.Instances, Hinted);
 
-			Host.SetMousePosition(new Vector3(960, 540));
 			Planet target = Planet.Instances.Last();
 			ActionFocusOnPlanet focus = So<ActionFocusOnPlanet>(a => a.Filter = So<ConditionalSelectedPlanet>(f => f.Biome = target.Biome));
 			Planet first = Planet.Instances.First(focus.Filter.Evaluate);
