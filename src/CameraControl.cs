@@ -174,7 +174,7 @@ public class CameraControl : PeriodicBehavior, IDragHandler, IPointerDownHandler
         Vector3 translate = prevPos - newPos;
         translate.z = 0f;
         transform.position += translate;
-        m_lastDragVelocity = translate / Time.deltaTime;
+        m_lastDragVelocity = translate / Time.unscaledDeltaTime;
 
         BreakLerp();
     }

@@ -128,9 +128,8 @@ public class Conversation : ISaveLoadable {
 
     public Conversation( SaveReader reader )
     {
-        // Load assigns CurrentLine with no subscribers attached yet, so this raises no advance
-        // event; the current line is still added to history before the saved history replaces the
-        // list.
+        // Load sets the current line and node without their setters, so this raises no advance
+        // event and runs no node scripts.
         Load( reader );
     }
 
@@ -281,12 +280,13 @@ public class Conversation : ISaveLoadable {
     {
         Data = reader.ReadScriptableObject<ConversationData>();
 
-        // Lines are read back against Data, so Data has to be loaded first.
-        CurrentLine = new ConversationNodeLine( reader, Data );
+        // Lines are read back against Data, so Data has to be loaded first. The fields are set
+        // directly: the node's enter scripts ran before the save and must not run again.
+        m_currentLine = new ConversationNodeLine( reader, Data );
+        m_currentNode = m_currentLine.Node;
 
         int count = reader.ReadInt32();
-        // Replaces the list, dropping the entry the CurrentLine setter just added, so history
-        // matches what was saved.
+        // Replaces the list, so history matches what was saved.
         m_history = new List<ConversationNodeLine>( count );
 
         for( int i = 0; i < count; i++ )

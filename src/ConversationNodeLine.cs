@@ -80,7 +80,7 @@ public struct ConversationNodeLine : IEquatable<ConversationNodeLine>, ISaveLoad
 
 	public override int GetHashCode()
 	{
-		return Node.GetHashCode() + Index * 93;
+		return (Node == null ? 0 : Node.GetHashCode()) + Index * 93;
 	}
 
 	public void Save(SaveWriter writer)

@@ -82,6 +82,11 @@ public class Factory : PeriodicBehavior, IDisplayName, IIcon, IDraggable, IHasCo
         {
             parentPlanet.NotifyFactoryRemoved( this );
         }
+
+        if( m_planet )
+        {
+            m_planet.OnLevelChanged -= OnPlanetLevelChanged;
+        }
     }
 
     protected override void DoOnValidate()

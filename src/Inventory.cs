@@ -418,6 +418,7 @@ public class Inventory : PeriodicBehavior, IEnumerable<ItemStack>, ISaveLoadable
     /// </summary>
     [Tooltip( "The number of items this inventory can hold. 0 = infinite" )]
     [FormerlySerializedAs( "ItemCapacity" )]
+    [SerializeField]
     private int m_itemCapacity;
 
     public event Action<Inventory, InventoryChangedEventArgs> OnInventoryChanged;
@@ -450,11 +451,11 @@ public class Inventory : PeriodicBehavior, IEnumerable<ItemStack>, ISaveLoadable
     /// <summary>
     /// Returns true if adding another item would exceed the number of items this inventory supports in total.
     /// </summary>
-    public bool IsAtItemCapacity { get { return TotalItemCount >= m_itemCapacity; } }
+    public bool IsAtItemCapacity { get { return m_itemCapacity > 0 && TotalItemCount >= m_itemCapacity; } }
     /// <summary>
-    /// With a stack capacity of 0, meaning no limit, this is always true.
+    /// With a stack capacity of 0, meaning no limit, this is always false.
     /// </summary>
-    public bool IsAtStackCapacity { get { return Items.Count >= StackCapacity; } }
+    public bool IsAtStackCapacity { get { return StackCapacity > 0 && Items.Count >= StackCapacity; } }
 
     /// <summary>
     /// Total number of item units this inventory supports. 0 for infinite.

@@ -15,7 +15,7 @@ public class PeriodicScriptableObject : ScriptableObject, ISerializationCallback
     public void OnAfterDeserialize()
     {
         // With no stored bytes, UniqueID becomes Guid.Empty instead of throwing.
-        if (m_uniqueIdBytes == null)
+        if (m_uniqueIdBytes == null || m_uniqueIdBytes.Length == 0)
         {
             UniqueID = Guid.Empty;
             return;

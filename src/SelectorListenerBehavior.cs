@@ -93,6 +93,7 @@ public class SelectorListenerBehavior<T> : PeriodicBehavior
 		if (m_previousParentSelectedObject != null)
 		{
 			UnsubscribeEvents(m_previousParentSelectedObject);
+			m_previousParentSelectedObject = default(T);
 		}
 		if (m_parentSelector != null)
 		{

@@ -680,6 +680,11 @@ public class Spaceship : Selectable, IOwned, ISaveLoadable
         {
             return 0;
         }
+        // Nor while every other node is pending.
+        if (CurrentRoute.Nodes.Where((node, i) => i != m_currentRouteNode).All(node => node.IsPending))
+        {
+            return m_currentRouteNode;
+        }
 
         int destinationIndex = m_currentRouteNode;
         if (reverse)

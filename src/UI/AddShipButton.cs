@@ -46,6 +46,12 @@ namespace UI
             UpdateEnabled();
         }
 
+        protected override void OnParentSelectedObjectChanged()
+        {
+            base.OnParentSelectedObjectChanged();
+            UpdateEnabled();
+        }
+
         private void OnCompanySubscribeEvents(Company obj)
         {
             obj.OnMoneyChanged += OnCompanyMoneyChanged;
@@ -76,14 +82,15 @@ namespace UI
         }
 
         /// <summary>
-        /// Enabled only if the company can pay the cost and FleetSize is strictly below
-        /// FleetCapacity, so a full fleet of 5/5 disables it.
+        /// Enabled only if a route is selected, the company can pay the cost and FleetSize is
+        /// strictly below FleetCapacity, so a full fleet of 5/5 disables it.
         /// </summary>
         private void UpdateEnabled()
         {
-            // Must be re-evaluated on money, fleet size and fleet cap changes, which is why all
-            // three events are subscribed.
-            m_button.interactable = m_companyListener.ParentSelectedObject != null &&
+            // Must be re-evaluated on route, money, fleet size and fleet cap changes, which is why
+            // all of them are followed.
+            m_button.interactable = ParentSelectedObject != null &&
+                                  m_companyListener.ParentSelectedObject != null &&
                                   // Player can afford it
                                   m_companyListener.ParentSelectedObject.Money >= m_shipType.Cost &&
                                   // Player has fleet space

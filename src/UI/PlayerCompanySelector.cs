@@ -22,6 +22,10 @@ namespace UI
             base.OnDestroy();
 
             SingletonBehavior<InGameManager>.UnregisterInstanceSet(OnInGameManagerInstanceSet);
+            if (m_registeredInstance)
+            {
+                m_registeredInstance.OnPlayerCompanyChanged -= OnPlayerCompanyChanged;
+            }
         }
 
         private void OnInGameManagerInstanceSet(InGameManager instance)

@@ -29,9 +29,9 @@ namespace UI
             else
             {
                 var hash = ParentSelectedObject.PlaythroughId.GetHashCode();
-                // The hash modulo 255 is scaled to a hue; e.g. a hash of 510 gives 0, and 300
-                // gives 45/255.
-                m_graphic.color = Color.HSVToRGB((hash % 0xff) / 255f, 1f, 1f);
+                // The hash, taken as unsigned, modulo 255 is scaled to a hue; e.g. a hash of 510 gives
+                // 0, and 300 gives 45/255.
+                m_graphic.color = Color.HSVToRGB(((uint)hash % 0xff) / 255f, 1f, 1f);
             }
         }
     }

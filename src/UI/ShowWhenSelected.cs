@@ -35,6 +35,12 @@ namespace UI
             UpdateVisibility();
         }
 
+        protected override void OnParentSelectedObjectChanged()
+        {
+            base.OnParentSelectedObjectChanged();
+            UpdateVisibility();
+        }
+
         private void UpdateVisibility()
         {
             // A null parent matches only when the global selection is also null.

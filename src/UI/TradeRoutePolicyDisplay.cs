@@ -44,6 +44,17 @@ namespace UI
             Refresh();
         }
 
+        protected override void OnDisable()
+        {
+            base.OnDisable();
+            // Re-subscribed when OnEnable finds the parent selector again.
+            if (m_subscribedRoute != null)
+            {
+                m_subscribedRoute.OnNodePolicyChanged -= this.OnNodePolicyChanged;
+                m_subscribedRoute = null;
+            }
+        }
+
         private void OnNodePolicyChanged(TradeRouteNode sender, GoodsPolicyChangedArgs args)
         {
             // Ignores changes for other policies or resources.

@@ -70,6 +70,7 @@ namespace UI
                 // must have researched it.
                 m_button.interactable = m_shipType.RequiredTech == null ||
                                         this.ParentSelectedObject != null &&
+                                        this.ParentSelectedObject.Owner != null &&
                                         this.ParentSelectedObject.Owner.HasTechnology(m_shipType.RequiredTech);
             }
         }

@@ -386,6 +386,9 @@ namespace Game.Tests
 			hold.ItemCapacity = 40;
 			Assert.True(hold.CanAdd(water, 5));
 			Assert.False(hold.CanAdd(water, 6));
+			Assert.Equal(40, Object.Instantiate(hold).ItemCapacity);
+			// 0 means no limit.
+			Assert.False(open.IsAtItemCapacity || open.IsAtStackCapacity);
 
 			Assert.Equal(3, (int)PeriodicInt.DivideRoundUp(22, 10));
 			Assert.Equal(2, (int)PeriodicInt.DivideRoundUp(20, 10));

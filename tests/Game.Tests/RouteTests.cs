@@ -195,6 +195,9 @@ namespace Game.Tests
 		{
 			NewGame();
 			Panels(Res("Crystal"));
+			// With no route selected it buys nothing.
+			World.Click("Add Ship");
+			Assert.Equal(1000, (int)Me.Money);
 			TradeRoute route = Route(A, B);
 			Button add = Get<Button>("Add Ship");
 			Assert.True(add.interactable);
@@ -215,6 +218,16 @@ namespace Game.Tests
 			Assert.False(add.interactable);
 			World.Click("Add Ship");
 			Assert.Equal(5, Me.FleetSize);
+
+			// With its other stop deleted and the next one still being placed, the ships come back to A and wait there.
+			World.Run(1);
+			Selectable.SelectedObject = route[1];
+			World.Key(KeyCode.Delete);
+			Selectable.SelectedObject = route[0];
+			World.Key(KeyCode.E);
+			World.Run(10);
+			Assert.All(route.Spaceships, s => Assert.InRange((s.transform.position - A.transform.position).magnitude, 0.9f, 1.1f));
+			World.Key(KeyCode.Escape);
 			World.AssertNoErrors();
 		}
 
@@ -341,6 +354,17 @@ namespace Game.Tests
 			Assert.Same(B, planet.SelectedObject);
 			Assert.False(sprite.activeSelf);
 
+			// A ring under a stop row also follows the row's stop.
+			GameObject row = Ui("Stop Row", null, typeof(TradeRouteNodeDisplay));
+			GameObject mark = Ui("Mark", row.transform, typeof(ShowWhenSelected));
+			GameObject shown = Ui("Shown", mark.transform);
+			Host.SetField(mark.GetComponent<ShowWhenSelected>(), "m_target", shown);
+			row.SetActive(true);
+			row.GetComponent<TradeRouteNodeDisplay>().SelectedObject = route[0];
+			Assert.False(shown.activeSelf);
+			row.GetComponent<TradeRouteNodeDisplay>().SelectedObject = route[1];
+			Assert.True(shown.activeSelf);
+
 			// Hover follows pointer enter / exit; a click on empty space clears the selection.
 			Host.SendPointerEvent<IPointerEnterHandler>(B.gameObject, At(B.transform.position));
 			Assert.Same(B, Selectable.HoveredObject);
@@ -386,6 +410,17 @@ namespace Game.Tests
 			World.Run(0.1f);
 			float flung = start.y - cam.position.y;
 			Assert.True(flung > start.y - dragged);
+			// With game time paused, a drag still flings by real time.
+			Time.timeScale = 0;
+			World.Frame();
+			Host.SendPointerEvent<IDragHandler>(background, new PointerEventData { delta = new Vector2(0, -20) });
+			dragged = cam.position.y;
+			World.Frame();
+			Host.SendPointerEvent<IEndDragHandler>(background, new PointerEventData());
+			World.Run(0.1f);
+			Time.timeScale = 1;
+			Assert.True(cam.position.y > dragged);
+			Host.SendPointerEvent<IPointerDownHandler>(background, At(start));
 			World.Run(3);
 			float rest = cam.position.y;
 			World.Run(1);

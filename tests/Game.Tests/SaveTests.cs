@@ -312,6 +312,11 @@ namespace Game.Tests
 			Time.timeScale = 1;
 			World.Run(3);
 			Assert.Single(ConversationManager.Instance.ActiveConversations);
+
+			// An asset whose id bytes were never written gets the empty id.
+			ResourceData unsaved = null;
+			Host.BuildAssets(() => Host.SetField(unsaved = ScriptableObject.CreateInstance<ResourceData>(), "m_uniqueIdBytes", new byte[0]));
+			Assert.Equal(Guid.Empty, unsaved.UniqueID);
 		}
 
 		[Fact]

@@ -132,10 +132,13 @@ namespace Game.Tests
 			Assert.False(Hinted(newSystem));
 			Assert.Single(ConversationManager.Instance.ActiveConversations);
 
+			Hintable.SetByKey("Planet", false);
 			Load("scripts.sav");
 			newSystem = NewSystemButton();
 			World.Run(1);
 			Assert.False(Hinted(newSystem));
+			// Nor does the enter script of the conversation's current node.
+			Assert.DoesNotContain(Planet.Instances, Hinted);
 			Assert.Single(ConversationManager.Instance.ActiveConversations);
 			World.AssertNoErrors();
 		}
