@@ -216,13 +216,20 @@ public class Inventory : PeriodicBehavior, IEnumerable<ItemStack>, ISaveLoadable
         {
             if( selfStack.Item == stack.Item )
             {
-                selfStack.Quantity += stack.Quantity;
-                NotifyAdded( stack.Item, stack.Quantity );
+                // Tops up the matching stacks, then starts new ones, as CanAdd planned.
+                Add( stack.Item, stack.Quantity );
                 return;
             }
         }
 
-        // The caller's stack object is stored as is, so later changes to it change this inventory.
+        // The caller's stack object is stored as is, so later changes to it change this inventory; one
+        // taller than MaxStackHeight is split as CanAdd planned.
+        if( stack.Quantity > MaxStackHeight )
+        {
+            Add( stack.Item, stack.Quantity );
+            return;
+        }
+
         AddHelper( stack );
     }
 

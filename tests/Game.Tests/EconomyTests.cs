@@ -387,6 +387,10 @@ namespace Game.Tests
 			Assert.True(hold.CanAdd(water, 5));
 			Assert.False(hold.CanAdd(water, 6));
 			Assert.Equal(40, Object.Instantiate(hold).ItemCapacity);
+			hold.Add(new ItemStack(ore, 5)); // a whole stack tops up too
+			hold.ItemCapacity = 0;
+			hold.Add(new ItemStack(water, 25));
+			Assert.Equal(new[] { 20, 20, 20, 5 }, hold.Items.Select(st => st.Quantity));
 			// 0 means no limit.
 			Assert.False(open.IsAtItemCapacity || open.IsAtStackCapacity);
 
