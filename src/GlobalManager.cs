@@ -125,8 +125,8 @@ public class GlobalManager : PeriodicBehavior
 
     public IEnumerator ResetGameCoroutine()
     {
-        if (SingletonBehavior<UI.LoadMenu>.Instance)
-            SingletonBehavior<UI.LoadMenu>.Instance.Hide();
+        if (UI.LoadMenu.Instance)
+            UI.LoadMenu.Instance.Hide();
         if (PauseMenu.Instance)
             PauseMenu.Instance.Hide();
         if (TechTree.Instance)

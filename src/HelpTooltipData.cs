@@ -27,7 +27,7 @@ public class HelpTooltipData : ScriptableObject, ITooltipContent
     {
         if (text.Contains("{NewSystemCost}"))
         {
-            text = text.Replace("{NewSystemCost}", SingletonBehavior<InGameManager>.Instance.NextSystemCost.ToString());
+            text = text.Replace("{NewSystemCost}", InGameManager.Instance.NextSystemCost.ToString());
         }
         return text;
     }

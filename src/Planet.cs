@@ -56,8 +56,8 @@ public class Planet : Selectable, ISaveLoadable
     {
         // With no player company every planet counts as capped, so CanLevelUp is false until a
         // company exists.
-        get { return SingletonBehavior<InGameManager>.Instance.PlayerCompany == null
-              || (PeriodicInt) m_level >= SingletonBehavior<InGameManager>.Instance.PlayerCompany.PlanetLevelCap; }
+        get { return InGameManager.Instance.PlayerCompany == null
+              || (PeriodicInt) m_level >= InGameManager.Instance.PlayerCompany.PlanetLevelCap; }
     }
 
     public bool IsAllTimeLevelCapped
@@ -209,9 +209,9 @@ public class Planet : Selectable, ISaveLoadable
         // Registers the planet's demands and products with the game so they count as discovered
         // from the start.
         foreach (ResourceData demand in Demands)
-            SingletonBehavior<InGameManager>.Instance.DiscoverResource(demand);
+            InGameManager.Instance.DiscoverResource(demand);
         foreach (Produceable product in ProducedProduceables)
-            SingletonBehavior<InGameManager>.Instance.DiscoverResource(product);
+            InGameManager.Instance.DiscoverResource(product);
 
         if(string.IsNullOrEmpty(DisplayName))
             GenerateName();
@@ -305,7 +305,7 @@ public class Planet : Selectable, ISaveLoadable
         // A resource that was never delivered returns float.MaxValue, so it is never counted as
         // satisfied.
         if (timestamp < 0.0f) return float.MaxValue;
-        return SingletonBehavior<InGameManager>.Instance.GameTimeElapsed - timestamp;
+        return InGameManager.Instance.GameTimeElapsed - timestamp;
     }
 
     public float GetDemandSatisfiedTimestamp(ResourceData resource)
@@ -331,17 +331,17 @@ public class Planet : Selectable, ISaveLoadable
                 // Nothing taken means nothing was sold, so no timestamp, money or event follows.
                 if (itemsConsumed <= 0) return; 
 
-                m_demandSatisfiedTimestamps[args.Item] = SingletonBehavior<InGameManager>.Instance.GameTimeElapsed;
+                m_demandSatisfiedTimestamps[args.Item] = InGameManager.Instance.GameTimeElapsed;
 
                 // Example: 3 items of value 10 with a 1.5 multiplier earn round(30*1.5) = 45.
                 int moneyEarned = itemsConsumed * args.Item.Value;
-                moneyEarned = Mathf.RoundToInt(moneyEarned * SingletonBehavior<InGameManager>.Instance.PlayerCompany.GoodSalePriceMultiplier);
+                moneyEarned = Mathf.RoundToInt(moneyEarned * InGameManager.Instance.PlayerCompany.GoodSalePriceMultiplier);
 
-                SingletonBehavior<InGameManager>.Instance.PlayerCompany.AddMoney(moneyEarned, true);
-                SingletonBehavior<InGameManager>.Instance.PlayerCompany.NotifyItemDelivered(args.Item, itemsConsumed);
+                InGameManager.Instance.PlayerCompany.AddMoney(moneyEarned, true);
+                InGameManager.Instance.PlayerCompany.NotifyItemDelivered(args.Item, itemsConsumed);
                 // Items with a negative tech level give no tech resource.
                 if (args.Item.TechValueLevel >= 0)
-                    SingletonBehavior<InGameManager>.Instance.PlayerCompany.AddTechResource(args.Item.TechValueLevel, itemsConsumed);
+                    InGameManager.Instance.PlayerCompany.AddTechResource(args.Item.TechValueLevel, itemsConsumed);
 
                 if (OnDemandSatisified != null)
                     OnDemandSatisified(this, new DemandSatisfiedEventArgs(args.Item, itemsConsumed, moneyEarned));
@@ -422,8 +422,8 @@ public class Planet : Selectable, ISaveLoadable
     /// <summary> Adds a resource produceable to the planet. </summary>
     public Factory AddFactory(Produceable produceable)
     {
-        SingletonBehavior<InGameManager>.Instance.NotifyProductionGenerated(produceable);
-        SingletonBehavior<InGameManager>.Instance.DiscoverResource(produceable);
+        InGameManager.Instance.NotifyProductionGenerated(produceable);
+        InGameManager.Instance.DiscoverResource(produceable);
 
         // Spawned through SaveLoad so the factory takes part in saving and loading.
         Factory factory = SaveLoad.InstantiatePersistent<Factory>(
@@ -439,8 +439,8 @@ public class Planet : Selectable, ISaveLoadable
         // Duplicate demands are ignored without raising any event or notification.
         if (!Demands.Contains(demand))
         {
-            SingletonBehavior<InGameManager>.Instance.NotifyDemandGenerated(demand);
-            SingletonBehavior<InGameManager>.Instance.DiscoverResource(demand);
+            InGameManager.Instance.NotifyDemandGenerated(demand);
+            InGameManager.Instance.DiscoverResource(demand);
 
             Demands.Add(demand);
 

@@ -46,7 +46,7 @@ public class PlanetGeneratorSpec : ScriptableObject
 
 			// The level cap draws from all production, not just the currently allowed production,
 			// so it can add items the fallback would exclude.
-			foreach( Produceable production in SingletonBehavior<InGameManager>.Instance.GetAllProduction() )
+			foreach( Produceable production in InGameManager.Instance.GetAllProduction() )
 			{
 				if( production.GetLevel() <= m_allowAllProdUpToLevel )
 				{
@@ -58,7 +58,7 @@ public class PlanetGeneratorSpec : ScriptableObject
 		}
 		else
 		{
-			return SingletonBehavior<InGameManager>.Instance.GetAllowedProduction();
+			return InGameManager.Instance.GetAllowedProduction();
 		}
 	}
 
@@ -75,7 +75,7 @@ public class PlanetGeneratorSpec : ScriptableObject
 				allowedDemands.AddUnique( demandable );
 			}
 
-			foreach( ResourceData demandable in SingletonBehavior<InGameManager>.Instance.GetAllowedDemands() )
+			foreach( ResourceData demandable in InGameManager.Instance.GetAllowedDemands() )
 			{
 				if( demandable.Level <= m_allowAllDemandsUpToLevel )
 				{
@@ -87,7 +87,7 @@ public class PlanetGeneratorSpec : ScriptableObject
 		}
 		else
 		{
-			return SingletonBehavior<InGameManager>.Instance.GetAllowedDemands();
+			return InGameManager.Instance.GetAllowedDemands();
 		}
 	}
 }

@@ -35,7 +35,7 @@ public abstract class Produceable : PeriodicScriptableObject, ITooltipContent, I
 			return 0.0f;
 		}
 
-		return SingletonBehavior<InGameManager>.Instance.GetProduceWeight( produceable );
+		return InGameManager.Instance.GetProduceWeight( produceable );
 	}
 
 	public abstract Sprite GetFactoryImage();
@@ -415,7 +415,7 @@ public class ResourceData : Produceable
 			return 0.0f;
 		}
 
-		return SingletonBehavior<InGameManager>.Instance.GetDemandWeight( resource );
+		return InGameManager.Instance.GetDemandWeight( resource );
 	}
 
 	/// <summary>

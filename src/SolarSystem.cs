@@ -240,7 +240,7 @@ public class SolarSystem : PeriodicBehavior, ISaveLoadable
 
         // This runs after positioning so the visible bounds include the new system's final place
         // and radius.
-        SingletonBehavior<InGameManager>.Instance.RecalculateVisibleBounds();
+        InGameManager.Instance.RecalculateVisibleBounds();
         m_needsGenerate = false;
     }
 

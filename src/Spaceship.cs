@@ -574,7 +574,7 @@ public class Spaceship : Selectable, IOwned, ISaveLoadable
                 Owner.MarkSystemReached(target.Planet.Parent);
 
                 // Play particle effect to indicate resources being shipped.
-                SingletonBehavior<InGameManager>.Instance.CargoParticlePool.Allocate().GetComponent<CargoParticle>().Fire(planetInventory.transform, transform);
+                InGameManager.Instance.CargoParticlePool.Allocate().GetComponent<CargoParticle>().Fire(planetInventory.transform, transform);
 
                 itemToLoad = GetNextLoadableItem(target);
             }
@@ -607,7 +607,7 @@ public class Spaceship : Selectable, IOwned, ISaveLoadable
                 Owner.MarkSystemReached(target.Planet.Parent);
 
                 // Play particle effect to indicate resources being shipped.
-                SingletonBehavior<InGameManager>.Instance.CargoParticlePool.Allocate().GetComponent<CargoParticle>().Fire(transform, planetInventory.transform);
+                InGameManager.Instance.CargoParticlePool.Allocate().GetComponent<CargoParticle>().Fire(transform, planetInventory.transform);
 
                 itemToUnload = GetNextUnloadableItem(target);
             }

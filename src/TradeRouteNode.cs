@@ -303,7 +303,7 @@ public class TradeRouteNode : Selectable, ISaveLoadable
         // The mouse zone reaches past the ring by MouseProximityBuffer; squared distances avoid a
         // square root.
         float radius = DisplayRadius + MouseProximityBuffer;
-        Vector2 mpos = SingletonBehavior<InGameManager>.Instance.MouseWorldPosition;
+        Vector2 mpos = InGameManager.Instance.MouseWorldPosition;
         float dist2 = ((Vector2)transform.position - mpos).sqrMagnitude;
 
         // The tabs slide out only for a placed node selected in the hierarchy; otherwise they
@@ -339,7 +339,7 @@ public class TradeRouteNode : Selectable, ISaveLoadable
     {
         var hover = HoveredObject as Planet;
         // Snaps to a hovered planet, otherwise follows the mouse; the node's own z is kept.
-        var position = hover != null ? hover.transform.position : SingletonBehavior<InGameManager>.Instance.MouseWorldPosition;
+        var position = hover != null ? hover.transform.position : InGameManager.Instance.MouseWorldPosition;
         position.z = transform.position.z;
         transform.position = position;
 

@@ -12,14 +12,14 @@ namespace UI
         {
             base.Start();
 
-            SingletonBehavior<ConversationManager>.RegisterInstanceSet(OnConversationManagerInstanceSet);
+            ConversationManager.RegisterInstanceSet(OnConversationManagerInstanceSet);
         }
 
         protected override void OnDestroy()
         {
             base.OnDestroy();
 
-            SingletonBehavior<ConversationManager>.UnregisterInstanceSet(OnConversationManagerInstanceSet);
+            ConversationManager.UnregisterInstanceSet(OnConversationManagerInstanceSet);
         }
 
         private void OnConversationManagerInstanceSet(ConversationManager instance)

@@ -103,7 +103,7 @@ namespace UI
             base.OnClick();
 
             // Try to pay for the ship
-            if (SingletonBehavior<InGameManager>.Instance.PlayerCompany.Pay(m_shipType.Cost))
+            if (InGameManager.Instance.PlayerCompany.Pay(m_shipType.Cost))
             {
                 // Add a ship to this route
                 Spaceship ship = SaveLoad.InstantiatePersistent(GlobalManager.Instance.GlobalData.SpaceshipPrefab);
@@ -111,7 +111,7 @@ namespace UI
                 // ship starts with its type's data on the route.
                 ship.Type = m_shipType;
                 ship.InitializeNew();
-                ship.Owner = SingletonBehavior<InGameManager>.Instance.PlayerCompany;
+                ship.Owner = InGameManager.Instance.PlayerCompany;
                 ship.SetRoute(ParentSelectedObject);
                 // Ships spawn at the route's first node; an empty route would throw here.
                 ship.SpawnAtNode(ParentSelectedObject.Nodes.First());

@@ -45,7 +45,7 @@ namespace UI
         {
             Text textComponent = GetComponent<Text>();
             
-            KeyCode binding = SingletonBehavior<PlayerActions>.Instance.GetFirstBinding(m_actionType);
+            KeyCode binding = PlayerActions.Instance.GetFirstBinding(m_actionType);
             // Actions with no binding show the bare text rather than an empty bracket.
             if (binding != KeyCode.None)
             {

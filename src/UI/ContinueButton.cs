@@ -38,15 +38,15 @@ namespace UI
             {
                 // The filename is loaded only after the fade finishes, so the screen is already
                 // dark during the load.
-                SingletonBehavior<Fader>.Instance.OnFadeOutComplete += OnFadeOutComplete;
-                SingletonBehavior<Fader>.Instance.FadeOut();
+                Fader.Instance.OnFadeOutComplete += OnFadeOutComplete;
+                Fader.Instance.FadeOut();
             }
         }
 
         private void OnFadeOutComplete()
         {
             // Unsubscribed first so a later fade does not load the game again.
-            SingletonBehavior<Fader>.Instance.OnFadeOutComplete -= OnFadeOutComplete;
+            Fader.Instance.OnFadeOutComplete -= OnFadeOutComplete;
             GlobalManager.Instance.LoadGame(m_continueGameFilename);
         }
     }

@@ -8,13 +8,13 @@ namespace UI
         protected override void Awake()
         {
             base.Awake();
-            SingletonBehavior<InGameManager>.RegisterInstanceSet(OnGameChanged);
+            InGameManager.RegisterInstanceSet(OnGameChanged);
         }
 
         protected override void OnDestroy()
         {
             base.OnDestroy();
-            SingletonBehavior<InGameManager>.UnregisterInstanceSet(OnGameChanged);
+            InGameManager.UnregisterInstanceSet(OnGameChanged);
         }
 
         private void OnGameChanged(InGameManager game)

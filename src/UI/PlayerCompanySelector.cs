@@ -14,14 +14,14 @@ namespace UI
         {
             base.Start();
 
-            SingletonBehavior<InGameManager>.RegisterInstanceSet(OnInGameManagerInstanceSet);
+            InGameManager.RegisterInstanceSet(OnInGameManagerInstanceSet);
         }
 
         protected override void OnDestroy()
         {
             base.OnDestroy();
 
-            SingletonBehavior<InGameManager>.UnregisterInstanceSet(OnInGameManagerInstanceSet);
+            InGameManager.UnregisterInstanceSet(OnInGameManagerInstanceSet);
             if (m_registeredInstance)
             {
                 m_registeredInstance.OnPlayerCompanyChanged -= OnPlayerCompanyChanged;
