@@ -18,11 +18,11 @@ public class FaceSolarSystemOrigin : PeriodicBehavior {
         Vector3 pos = GetComponentInParent<SolarSystem>().transform.InverseTransformPoint( transform.position );
         pos.Normalize();
 
-        // Atan2 gives radians in the range -pi to pi from the x axis; 57.29578 is 180/pi, so pi/2
-        // becomes 90 degrees before Offset is added.
+        // Atan2 gives radians in the range -pi to pi from the x axis, so pi/2 becomes 90 degrees
+        // before Offset is added.
         float rad = Mathf.Atan2( pos.y, pos.x );
 
-        transform.localRotation = Quaternion.AngleAxis( 57.29578f * rad + Offset, Vector3.forward );
+        transform.localRotation = Quaternion.AngleAxis( Mathf.Rad2Deg * rad + Offset, Vector3.forward );
     }
 
     [Tooltip( "Angle offset in degrees." )]

@@ -8,9 +8,9 @@ public class SaveGameMetadata
     {
         get
         {
-            // Only versions 1 through 8 can be loaded; 0, negative and higher versions are
-            // rejected.
-            return (Version >= 1 && Version <= 8);
+            // Only versions from the minimum supported through the current one can be loaded; 0,
+            // negative and higher versions are rejected.
+            return (Version >= SaveLoad.MinimumSupportedSaveVersion && Version <= SaveLoad.CurrentSaveVersion);
         }
     }
 

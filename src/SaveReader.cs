@@ -99,7 +99,7 @@ public class SaveReader : IDisposable
 	public T ReadReference<T>() where T : Component
 	{
 		uint uniqueId = Reader.ReadUInt32();
-		if (uniqueId == 0)
+		if (uniqueId == SaveLoad.NullReference)
 			return null;
 		// Writer IDs start at 1, so ID 1 maps to slot 0; 0 is the null reference.
 		var persistence = m_persistentObjectLookup[uniqueId - 1];
@@ -111,8 +111,8 @@ public class SaveReader : IDisposable
 	public GameObject ReadPrefab()
 	{
 		var index = Reader.ReadInt32();
-		// -1 matches SaveLoad.NullPrefab; other values index SaveLoadObjects.Prefabs.
-		return index == -1 ? null : GlobalManager.Instance.GlobalData.ObjectsList.Prefabs[index];
+		// Values other than SaveLoad.NullPrefab index SaveLoadObjects.Prefabs.
+		return index == SaveLoad.NullPrefab ? null : GlobalManager.Instance.GlobalData.ObjectsList.Prefabs[index];
 	}
 
 	private Dictionary<int, Guid> m_scriptableObjectMap = new Dictionary<int, Guid>();

@@ -83,9 +83,7 @@ public class SaveWriter : IDisposable
 	{
 		if (component == null)
 		{
-			// Written as an int while IDs are written as uint; both take four bytes, so ReadUInt32
-			// reads either.
-			m_writer.Write(0);
+			m_writer.Write(SaveLoad.NullReference);
 			return;
 		}
 		var persistence = component.GetComponent<Persistence>();
@@ -98,7 +96,7 @@ public class SaveWriter : IDisposable
 	{
 		if (prefab == null)
 		{
-			m_writer.Write(-1);
+			m_writer.Write(SaveLoad.NullPrefab);
 			return;
 		}
 		int index = Array.IndexOf(GlobalManager.Instance.GlobalData.ObjectsList.Prefabs, prefab);

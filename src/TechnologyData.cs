@@ -18,7 +18,7 @@ public class TechnologyData : PeriodicScriptableObject, IDisplayName {
     public TechnologyData[] Prerequisites;
 
     [Tooltip("Amount of each level of tech research this technology costs.")]
-    public int[] Costs = new int[4];
+    public int[] Costs = new int[Company.TechResourceLevelCount];
 
     [Tooltip("Adjustment to the company's max fleet cap.")]
     public PeriodicInt FleetCapModifier = 0;

@@ -57,7 +57,7 @@ namespace UI
             // "<id> 2024_03_07 09_05_02". Saves made in the same second get the same name.
             var filename = string.Format("{3} {0:0000}_{1:00}_{2:00} {4:00}_{5:00}_{6:00}", now.Year, now.Month,
                 now.Day, InGameManager.Instance.PlaythroughId.ToString("N"), now.Hour, now.Minute, now.Second);
-            SaveLoad.Save(Path.ChangeExtension(filename, ".sav"), SaveType.Manual);
+            SaveLoad.Save(Path.ChangeExtension(filename, SaveLoad.SaveGameExtension), SaveType.Manual);
             
             // An empty second label is passed for the OK-only notice.
             ConfirmBoxWindow.Instance.Show("The game was saved.", "OK", "");
