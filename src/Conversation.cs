@@ -263,10 +263,9 @@ public class Conversation : ISaveLoadable {
     public void Save( SaveWriter writer )
     {
         // Order must match Load: data asset, current line, history count, then each history line.
-        writer.WriteScriptableObject<ConversationData>( Data );
+        writer.WriteScriptableObject( Data );
 
-        ConversationNodeLine currentLine = CurrentLine;
-        currentLine.Save( writer );
+        CurrentLine.Save( writer );
 
         writer.Write( History.Count );
 

@@ -16,7 +16,7 @@ public struct ConversationNodeLine : IEquatable<ConversationNodeLine>, ISaveLoad
 		get
 		{
 			// Only the first link decides; a missing or null target means no player response.
-			if (Node.Links != null && Node.Links.Length > 0 && (bool)Node.Links[0].Node)
+			if (Node.Links != null && Node.Links.Length > 0 && Node.Links[0].Node)
 			{
 				return Node.Links[0].Node.SpeakerIsPlayer;
 			}

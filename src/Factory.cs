@@ -184,7 +184,7 @@ public class Factory : PeriodicBehavior, IDisplayName, IIcon, IDraggable, IHasCo
 
     public Color GetColor()
     {
-        return ( ( IHasColor )Produces ).GetColor();
+        return Produces.GetColor();
     }
 
     /// <summary>

@@ -73,8 +73,8 @@ public class ItemStack : ITooltipContent, IDisplayName, IIcon, IHasColor, ICoHov
     #region IHasColor implementation
     public Color GetColor()
     {
-        // The bool cast uses Unity's object test, which also treats a destroyed asset as missing.
-        return (bool)Item ? Item.GetColor() : Color.white;
+        // The bool test is Unity's object test, which also treats a destroyed asset as missing.
+        return Item ? Item.GetColor() : Color.white;
     }
     #endregion
 }

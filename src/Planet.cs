@@ -57,7 +57,7 @@ public class Planet : Selectable, ISaveLoadable
         // With no player company every planet counts as capped, so CanLevelUp is false until a
         // company exists.
         get { return InGameManager.Instance.PlayerCompany == null
-              || (PeriodicInt) m_level >= InGameManager.Instance.PlayerCompany.PlanetLevelCap; }
+              || m_level >= InGameManager.Instance.PlayerCompany.PlanetLevelCap; }
     }
 
     public bool IsAllTimeLevelCapped
@@ -201,7 +201,7 @@ public class Planet : Selectable, ISaveLoadable
 
         // We could do this via scene construction but it's much less error prone to
         // just spawn these here.
-        Orbit spawnedOrbit = (Orbit) Instantiate(
+        Orbit spawnedOrbit = Instantiate(
             GlobalManager.Instance.GlobalData.OrbitPrefab, Parent.transform);
         Orbit componentOrbit = spawnedOrbit.GetComponent<Orbit>();
         componentOrbit.Planet = this;

@@ -175,9 +175,9 @@ public class PlanetSurface : PeriodicBehavior, ISaveLoadable
         int efficiencyWeight = GlobalManager.Instance.GlobalData.TotalEfficiencyWeight;
         // Goes through the efficiency levels from Spotty up to the last entry in
         // FactoryEfficiencies.
-        for (EfficiencyLevel level = EfficiencyLevel.Spotty; (int) level < GlobalManager.Instance.GlobalData.FactoryEfficiencies.Length; level++)
+        for (EfficiencyLevel level = EfficiencyLevel.Spotty; level < GlobalManager.Instance.GlobalData.FactoryEfficiencies.Length; level++)
         {
-            EfficiencyLevelData data = GlobalManager.Instance.GlobalData.FactoryEfficiencies[(int) level];
+            EfficiencyLevelData data = GlobalManager.Instance.GlobalData.FactoryEfficiencies[level];
             if (data.OccurenceWeight > 0)
             {
                 // Each level with weight above zero gets at least one tile. Example: area 20,

@@ -263,8 +263,7 @@ public class Selectable : PeriodicBehavior, IPointerClickHandler, IPointerEnterH
 
         // While the pointer is inside, CanSelect is re-checked every frame, so hover follows
         // per-position rules even when no pointer event fires.
-        var canSelect = m_isPointerInside;
-        if (canSelect)
+        if (m_isPointerInside)
         {
             if (IsHovered)
             {
@@ -282,8 +281,7 @@ public class Selectable : PeriodicBehavior, IPointerClickHandler, IPointerEnterH
             }
         }
 
-        var scm = CurrentMode;
-        if (scm == SelectionMode.Default)
+        if (CurrentMode == SelectionMode.Default)
         {
             // Delete key deletes the selection only in Default mode; the selection is cleared only
             // if the object reports it was deleted.

@@ -234,9 +234,7 @@ public class Spaceship : Selectable, IOwned, ISaveLoadable
             float pointAngle = Mathf.Atan2(startToPlanet.y, startToPlanet.x) - tangentPointAngle;
             // The tangent point on the orbit circle, reached with the planet on the ship's left.
             // The ship therefore orbits counter-clockwise.
-            Vector2 orbitPoint = new Vector2(height * Mathf.Sin(pointAngle), height * -Mathf.Cos(pointAngle)) + planetPosition;
-
-            Point = orbitPoint;
+            Point = new Vector2(height * Mathf.Sin(pointAngle), height * -Mathf.Cos(pointAngle)) + planetPosition;
 
             // Calculate the angle.
             Vector2 destinationToStart = Point - (Vector2)transform.position;

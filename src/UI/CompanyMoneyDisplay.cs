@@ -47,7 +47,7 @@ namespace UI
 
         private void UpdateText()
         {
-            m_text.text = string.Format(FormatString, ParentSelectedObject ? ParentSelectedObject.Money : (PeriodicInt)0);
+            m_text.text = string.Format(FormatString, ParentSelectedObject ? ParentSelectedObject.Money : 0);
         }
     }
 }
