@@ -44,7 +44,7 @@ public class Planet : Selectable, ISaveLoadable
     /// SatisfactionAllowedDelay.
     /// </summary>
     private Dictionary<ResourceData, float> m_demandSatisfiedTimestamps = new Dictionary<ResourceData, float>();
-    private List<TradeRouteNode> s_tradeRouteNodeBuffer = new List<TradeRouteNode>();
+    private List<TradeRouteNode> m_tradeRouteNodeBuffer = new List<TradeRouteNode>();
 
     /// <summary>
     /// Each planet adds itself in Awake and removes itself in OnDestroy.
@@ -491,15 +491,15 @@ public class Planet : Selectable, ISaveLoadable
     {
         // The buffer is shared between calls and cleared each time, so the returned node must be
         // used right away.
-        s_tradeRouteNodeBuffer.Clear();
-        TradeRouteNode.GetNodesForPlanet(this, s_tradeRouteNodeBuffer);
+        m_tradeRouteNodeBuffer.Clear();
+        TradeRouteNode.GetNodesForPlanet(this, m_tradeRouteNodeBuffer);
 
-        int index = s_tradeRouteNodeBuffer.IndexOf(currentNode);
+        int index = m_tradeRouteNodeBuffer.IndexOf(currentNode);
         // If the current node does not belong to this planet, it is returned as it is.
         if (index < 0) return currentNode;
 
         // Index wraps at both ends, so stepping past the last node goes back to the first.
-        return s_tradeRouteNodeBuffer[s_tradeRouteNodeBuffer.WrapInRange(index + delta)];
+        return m_tradeRouteNodeBuffer[m_tradeRouteNodeBuffer.WrapInRange(index + delta)];
     }
 
     public override string GetDisplayName()

@@ -30,9 +30,9 @@ public class SaveWriter : IDisposable
 	public void Write(IList<Persistence> persistentObjects)
 	{
 		// Do preview
-		using (var stream = new BinaryWriter(Stream.Null))
+		using (var previewWriter = new BinaryWriter(Stream.Null))
 		{
-			m_writer = stream;
+			m_writer = previewWriter;
 			m_isPreview = true;
 			WriteHelper(persistentObjects);
 		}

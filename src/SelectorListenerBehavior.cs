@@ -116,9 +116,9 @@ public class SelectorListenerBehavior<T> : PeriodicBehavior
 	public static ISelectA<T> FindParentSelector(Component listener, ref ISelectA<T> currentParent, Action callback, bool allowSelfParent)
 	{
 		Type interfaceType = typeof(ISelectA<T>);
-		ISelectA<T> selectorB = null;
+		ISelectA<T> foundSelector = null;
 		// Start at parent, or at the listener itself when self-parenting is allowed.
-		for (Transform trans = allowSelfParent ? listener.transform : listener.transform.parent; trans != null && selectorB == null; trans = trans.parent)
+		for (Transform trans = allowSelfParent ? listener.transform : listener.transform.parent; trans != null && foundSelector == null; trans = trans.parent)
 		{
 			trans.GetComponents<Component>(s_componentBuffer);
 			foreach (var component in s_componentBuffer)
@@ -127,17 +127,17 @@ public class SelectorListenerBehavior<T> : PeriodicBehavior
 				// same object.
 				if (component != listener && interfaceType.IsAssignableFrom(component.GetType()))
 				{
-					selectorB = (ISelectA<T>)component;
+					foundSelector = (ISelectA<T>)component;
 					break;
 				}
 			}
 		}
-		if (selectorB == null)
+		if (foundSelector == null)
 		{
 			Debug.LogError("'" + listener.name + "' (" + listener.GetType().Name + ") could not find a parent selector.", listener);
 		}
 		// Finding the same parent again does no re-subscribe and no callback.
-		if (selectorB == currentParent)
+		if (foundSelector == currentParent)
 		{
 			return currentParent;
 		}
@@ -147,7 +147,7 @@ public class SelectorListenerBehavior<T> : PeriodicBehavior
 			currentParent.UnsubscribeSelectedObjectChanged(callback);
 		}
 		//set the parent
-		currentParent = selectorB;
+		currentParent = foundSelector;
 
 		//Subscribe and notify callback
 		if (currentParent != null && callback != null)
@@ -159,7 +159,7 @@ public class SelectorListenerBehavior<T> : PeriodicBehavior
 			// Run even when no parent is found, so listeners see the default value.
 			callback();
 		}
-		return selectorB;
+		return foundSelector;
 	}
 
 	protected virtual void SubscribeEvents(T target)

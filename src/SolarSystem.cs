@@ -123,10 +123,10 @@ public class SolarSystem : PeriodicBehavior, ISaveLoadable
         GlobalManager.Instance.UiAudioSource.PlayOneShot(GlobalManager.Instance.GlobalData.NewSystemAudio);
 
         // Create a new system.
-        int count = Mathf.Clamp(Instances.Count, 0, GlobalManager.Instance.GlobalData.SystemSpecs.Length - 1);
+        int specIndex = Mathf.Clamp(Instances.Count, 0, GlobalManager.Instance.GlobalData.SystemSpecs.Length - 1);
         // Systems beyond the last spec reuse it. With 3 specs and 5 existing systems, index 2 is
         // used.
-        SolarSystem system = GenerateNew(GlobalManager.Instance.GlobalData.SystemSpecs[count]);
+        SolarSystem system = GenerateNew(GlobalManager.Instance.GlobalData.SystemSpecs[specIndex]);
 
         // Pan to the system.
         CameraControl.Instance.FocusOn(system.transform.position, 2.0f);
@@ -181,7 +181,7 @@ public class SolarSystem : PeriodicBehavior, ISaveLoadable
             Planet planet = GeneratePlanet(spec);
 
             // Don't position the planet within or too close to others.
-            bool canExist = true;
+            bool overlaps = true;
             // This gives 21 placement attempts at most. If all of them overlap, the planet keeps
             // its last position and may overlap another.
             int iterationsLeft = 20;
@@ -195,9 +195,7 @@ public class SolarSystem : PeriodicBehavior, ISaveLoadable
                 float angle = spec.OffsetAngle >= 0.0f ? spec.OffsetAngle * Mathf.Deg2Rad : Random.Range(0.0f, Mathf.PI * 2.0f);
                 planet.transform.localPosition = new Vector3(Mathf.Cos(angle), Mathf.Sin(angle)) * orbitRadius;
 
-                // In this loop canExist means "overlaps another planet"; it is true when another
-                // attempt is needed.
-                canExist = false;
+                overlaps = false;
 
                 // Check if the planet overlaps any other existing ones.
                 foreach (Planet existingPlanet in planets)
@@ -208,13 +206,13 @@ public class SolarSystem : PeriodicBehavior, ISaveLoadable
                     // radius 1 with a buffer of 0.5 must be at least 2.5 apart.
                     if (distance.sqrMagnitude < radii * radii)
                     {
-                        canExist = true;
+                        overlaps = true;
                         break;
                     }
                 }
 
                 // Fail, stop trying to this position.
-                if (!canExist)
+                if (!overlaps)
                 {
                     break;
                 }
@@ -283,7 +281,7 @@ public class SolarSystem : PeriodicBehavior, ISaveLoadable
         int iterationsLeft = 20;
         do
         {
-            bool canExist = false;
+            bool overlaps = false;
 
             // Check if the planet overlaps any other existing ones.
             foreach (SolarSystem system in Instances)
@@ -302,13 +300,13 @@ public class SolarSystem : PeriodicBehavior, ISaveLoadable
                         // just clears that system. Other systems are checked again on the next
                         // pass.
                         position += distance * (radii - distanceMagnitude);
-                        canExist = true;
+                        overlaps = true;
                     }
                 }
             }
 
             // A pass with no overlaps accepts the position.
-            if (!canExist)
+            if (!overlaps)
             {
                 transform.position = position;
                 return;

@@ -237,8 +237,8 @@ public class Spaceship : Selectable, IOwned, ISaveLoadable
             Point = new Vector2(height * Mathf.Sin(pointAngle), height * -Mathf.Cos(pointAngle)) + planetPosition;
 
             // Calculate the angle.
-            Vector2 destinationToStart = Point - (Vector2)transform.position;
-            Angle = Mathf.Atan2(destinationToStart.y, destinationToStart.x) * Mathf.Rad2Deg;
+            Vector2 startToDestination = Point - (Vector2)transform.position;
+            Angle = Mathf.Atan2(startToDestination.y, startToDestination.x) * Mathf.Rad2Deg;
         }
 
         /// <summary>

@@ -44,10 +44,10 @@ namespace UI
         private void UpdateVisibility()
         {
             // A null parent matches only when the global selection is also null.
-            var test = Selectable.SelectedObject == ParentSelectedObject
+            var visible = Selectable.SelectedObject == ParentSelectedObject
                        || ParentSelectedObject != null && Selectable.SelectedObject == ParentSelectedObject.SelectableParent;
 
-            m_target.SetActive(test);
+            m_target.SetActive(visible);
         }
     }
 }
