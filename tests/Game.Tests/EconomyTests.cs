@@ -55,7 +55,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job12_Galaxy_NewSystemButtonPaysCreatesNextSystemAndPans()
+		public void Galaxy_NewSystemButtonPaysCreatesNextSystemAndPans()
 		{
 			World.NewGame();
 			SolarSystem first = Assert.Single(SolarSystem.Instances);
@@ -96,7 +96,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job13_Production_FactoriesFillTheirPlanetAndCountProduced()
+		public void Production_FactoriesFillTheirPlanetAndCountProduced()
 		{
 			World.NewGame();
 			Factory factory = Object.FindObjectsOfType<Factory>().OrderBy(f => f.Produces is RecipeData).First();
@@ -117,7 +117,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job14_Demand_DeliveriesEarnMoneyTechAndStatsAndTheHudFollows()
+		public void Demand_DeliveriesEarnMoneyTechAndStatsAndTheHudFollows()
 		{
 			World.NewGame();
 			Planet planet = Planet.Instances.First(p => p.Demands.Count > 0);
@@ -160,7 +160,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job15_PlanetUpgrade_ButtonUpgradesWhenSatisfiedUncappedAndAffordable()
+		public void PlanetUpgrade_ButtonUpgradesWhenSatisfiedUncappedAndAffordable()
 		{
 			World.NewGame();
 			Transform root = Panel("Planet Panel", out Transform panel);
@@ -202,7 +202,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job16_Research_SpendsTechAndUnlocksButtonsAndPalette()
+		public void Research_SpendsTechAndUnlocksButtonsAndPalette()
 		{
 			World.NewGame();
 			TechnologyData charts = Tech("Star Charts");
@@ -259,7 +259,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job17_PlanetSurface_TilesShowEfficiencyAndFactoriesMoveByDrag()
+		public void PlanetSurface_TilesShowEfficiencyAndFactoriesMoveByDrag()
 		{
 			World.NewGame();
 			Planet planet = Planet.Instances[0];
@@ -306,7 +306,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job18_PlanetPanel_ShowsSpriteLevelProductionAndRouteStops()
+		public void PlanetPanel_ShowsSpriteLevelProductionAndRouteStops()
 		{
 			World.NewGame();
 			Transform root = Panel("Planet Panel", out Transform panel);

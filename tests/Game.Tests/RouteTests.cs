@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Trade routes, ships, selection and camera (jobs 19-25), with the rules they rest on.</summary>
+	/// <summary>Trade routes, ships, selection and camera, with the rules they rest on.</summary>
 	public class RouteTests
 	{
 		static Planet A, B, C;

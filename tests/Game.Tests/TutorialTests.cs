@@ -82,7 +82,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job26_TutorialConversation_AdvancesEndsAndSurvivesLoad()
+		public void TutorialConversation_AdvancesEndsAndSurvivesLoad()
 		{
 			World.NewGame();
 			Panel p = BuildPanel();
@@ -115,7 +115,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job27_ScriptedTriggers_FireOnceAndStayFiredAfterLoad()
+		public void ScriptedTriggers_FireOnceAndStayFiredAfterLoad()
 		{
 			World.NewGame();
 			Hintable newSystem = NewSystemButton();
